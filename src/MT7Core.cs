@@ -262,6 +262,10 @@ public class MqlTick
     public ulong time_msc;
     public MQLTickFlag flags;
     public double volume_real;
+    public MqlTick Copy()
+    {
+        return (MqlTick)MemberwiseClone();
+    }
   }
 #endregion
 
@@ -370,10 +374,8 @@ public class Packet
                 // crossed or zero-spread book, both branches run.
                 if (holder.ContainsKey(MQLTickFlag.TICK_FLAG_BID) && holder[MQLTickFlag.TICK_FLAG_BID].bid >= tick.last)
                 {
-                    // MqlTick is a class, so sell refers to the same object as tick, and setting
-                    // its flag here also changes the tick that may already be stored in ticks and
-                    // holder.
-                    var sell = tick;
+                    // a copy, so the stored LAST tick keeps its flag
+                    var sell = tick.Copy();
                     sell.flags = MQLTickFlag.TICK_FLAG_SELL;
                     sell.ask = sell.ask == 0 ? lastAsk : sell.ask;
                     sell.bid = sell.bid == 0 ? lastBid : sell.bid;
@@ -381,9 +383,7 @@ public class Packet
                 }
                 if (holder.ContainsKey(MQLTickFlag.TICK_FLAG_ASK) && holder[MQLTickFlag.TICK_FLAG_ASK].ask <= tick.last)
                 {
-                    // buy refers to the same object as tick and sell. When both checks pass, one
-                    // object is added twice and ends up flagged as a buy.
-                    var buy = tick;
+                    var buy = tick.Copy();
                     buy.flags = MQLTickFlag.TICK_FLAG_BUY;
                     buy.ask = buy.ask == 0 ? lastAsk : buy.ask;
                     buy.bid = buy.bid == 0 ? lastBid : buy.bid;
