@@ -113,9 +113,9 @@ public class SymbolConfig
     
     public void SortData()
     {
-        // With two entries or fewer, nothing is filtered. Above that, every key that neither ends
-        // in \D nor contains \init\ is dropped.
-        if (MyData.Count <= 2)
+        // A dictionary with two entries or fewer is not filtered. Above that, every key that
+        // neither ends in \D nor contains \init\ is dropped.
+        if (MyData.Count <= 2 && MyDataNew.Count <= 2)
             return;
 
         // d1
@@ -132,13 +132,13 @@ public class SymbolConfig
         var mergedFiles = dFiles.Count > 0 ? dFiles.Concat(initFiles).ToDictionary(f => f.Key, f => f.Value) : initFiles;
         // MyData is replaced by a new dictionary, so any reference to the old one no longer
         // reflects this config.
-        MyData = mergedFiles;
+        MyData = MyData.Count > 2 ? mergedFiles : MyData;
         var dFilesNew = MyDataNew.Where(
          f => f.Key.EndsWith("\\D")).ToDictionary(f => f.Key, f => f.Value);
         var initFilesNew = MyDataNew.Where(
             f => f.Key.Contains("\\init\\")).OrderByDescending(f => Convert.ToInt32(f.Key.Split('\\').Last())).ToDictionary(f => f.Key, f => f.Value);
         var mergedFilesNew = dFilesNew.Count > 0 ? dFilesNew.Concat(initFilesNew).ToDictionary(f => f.Key, f => f.Value) : initFilesNew;
-        MyDataNew = mergedFilesNew;
+        MyDataNew = MyDataNew.Count > 2 ? mergedFilesNew : MyDataNew;
 
     }
 
@@ -243,11 +243,10 @@ public class MqlTick
     public DateTime time { get { return _time.ToUniversalTime(); } 
         set { 
             // The value is converted to local time first, and Unspecified kinds are treated as
-            // UTC. time_msc counts from local midnight 1970, not from the UTC epoch. Under UTC+2,
-            // 02:00 local on 1970-01-01 gives 7,200,000 instead of 0.
+            // UTC. time_msc counts from the UTC epoch.
             value = value.ToLocalTime();
-            DateTime origin = new DateTime(1970, 1, 1, 0, 0, 0,DateTimeKind.Local);
-            TimeSpan diff = value - origin;
+            DateTime origin = new DateTime(1970, 1, 1, 0, 0, 0,DateTimeKind.Utc);
+            TimeSpan diff = value.ToUniversalTime() - origin;
             time_msc = (ulong) diff.TotalMilliseconds;
             timestring = value.ToString("HH:mm:ss");
             _time = value; 

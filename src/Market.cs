@@ -88,8 +88,8 @@ public class MarketEntity
 
             tt.last = value;
             tt.flags =
-                     value > tt.last || value >= lasttickASK.ask ? MQLTickFlag.TICK_FLAG_BUY :
-                     value < tt.last || value < lasttickBID.bid ? MQLTickFlag.TICK_FLAG_SELL :
+                     value > PL || value >= lasttickASK.ask ? MQLTickFlag.TICK_FLAG_BUY :
+                     value < PL || value < lasttickBID.bid ? MQLTickFlag.TICK_FLAG_SELL :
                      value < PY ? MQLTickFlag.TICK_FLAG_SELL :
                      value > PY ? MQLTickFlag.TICK_FLAG_BUY :
                      value < PC ? MQLTickFlag.TICK_FLAG_SELL :

@@ -40,6 +40,10 @@ public class MarketEntityTests
         Assert.Equal(3, ticks[5].volume);
         Assert.Equal(500, ticks[5].volume_real);
         Assert.Equal(new DateTime(2024, 6, 12, 10, 0, 0), ticks[0].time.ToLocalTime());
+
+        // a deal above the previous one is a buy, even below the bid
+        entity.NewPL(99.2);
+        Assert.Equal(MQLTickFlag.TICK_FLAG_BUY, ticks.Last().flags);
     }
 
     [Fact]

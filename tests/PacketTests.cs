@@ -17,7 +17,7 @@ public class PacketTests
         var tick = new MqlTick();
         tick.time = local;
 
-        Assert.Equal((ulong)(local - new DateTime(1970, 1, 1)).TotalMilliseconds, tick.time_msc);
+        Assert.Equal((ulong)(local.ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds, tick.time_msc);
         Assert.Equal(local.ToString("HH:mm:ss"), tick.timestring);
         Assert.Equal(DateTimeKind.Utc, tick.time.Kind);
         Assert.Equal(local.ToUniversalTime(), tick.time);
