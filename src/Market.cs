@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using System.Runtime.CompilerServices;
 using System.Diagnostics;
 
 /// <summary>
@@ -22,20 +21,7 @@ public class MarketEntity
         public string IRID = "";
         public string SymbolName = "";
         public string FullName = "";
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        TimeSpan lasttimeValue = new TimeSpan();
-        TimeSpan lasttime
-        {
-            get
-            {
-                return lasttimeValue;
-            }
-
-            set
-            {
-                lasttimeValue = value;
-            }
-        }
+        TimeSpan lasttime { get; set; } = new TimeSpan();
 
         DateTime lastdate = new DateTime();
         public DateTime LastDate = new DateTime();
