@@ -245,8 +245,7 @@ public class MqlTick
             // The value is converted to local time first, and Unspecified kinds are treated as
             // UTC. time_msc counts from the UTC epoch.
             value = value.ToLocalTime();
-            DateTime origin = new DateTime(1970, 1, 1, 0, 0, 0,DateTimeKind.Utc);
-            TimeSpan diff = value.ToUniversalTime() - origin;
+            TimeSpan diff = value.ToUniversalTime() - DateTime.UnixEpoch;
             time_msc = (ulong) diff.TotalMilliseconds;
             timestring = value.ToString("HH:mm:ss");
             _time = value; 
