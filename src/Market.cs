@@ -346,7 +346,7 @@ public class MarketEntity
 
         public Dictionary<string, MarketOrdersEntity> Orders = new Dictionary<string, MarketOrdersEntity>();
 
-        public Dictionary<string, List<W>> Deals = new Dictionary<string, List<W>>();
+        public Dictionary<string, List<Deal>> Deals = new Dictionary<string, List<Deal>>();
     }
 
 
@@ -362,7 +362,7 @@ public class MarketOrdersEntity
         public double AskVol { get; set; } = 0;
     }
 
-    public class W
+    public class Deal
     {
         public string ID { get; set; } = "";
         public string Gross { get; set; } = "";
